@@ -5951,8 +5951,8 @@ namespace PHPNotepad
 					string line = lines[q];		// last line of non-bracketed text is purposefully worked on the first
 					if (find_functions.IsMatch(line))
 					{
-						string the_function = find_functions.Replace(line, "$3");
-						string the_args = find_functions.Replace(line, "$5");
+						string the_function = find_functions.Match(line).Groups[3].Value;
+						string the_args = find_functions.Match(line).Groups[5].Value;
 						the_args = the_args.Replace("\t", "");
 						the_args = the_args.Replace(" ", "");
 						the_args = the_args.Replace(",", ", ");
@@ -5961,7 +5961,7 @@ namespace PHPNotepad
 						AddFunction(classname, the_function + "(" + the_args + ")");
 						break;
 					} else if (find_classes.IsMatch(line)) {
-						string the_classname = find_classes.Replace(line, "$3");
+						string the_classname = find_classes.Match(line).Groups[3].Value;
 						ParseBlock(block.Substring(1, block.Length - 2), the_classname);
 						ParseClassVariables(the_classname, block.Substring(1, block.Length - 2));
 						break;
