@@ -271,6 +271,8 @@ namespace PHPNotepad
 			// Replace All always starts from the top of the document.
 			sbc.SelectionStart = 0;
 			sbc.SelectionLength = 0;
+			sbc.PrepareFind(SearchFor, MatchCase, 0);
+			something_selected = false;
 
 			if (!something_selected)
 				findnext();

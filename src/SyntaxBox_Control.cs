@@ -6214,7 +6214,8 @@ namespace PHPNotepad
 
 		public void Print()
 		{
-			print_dialog.ShowDialog();
+			if (print_dialog.ShowDialog() == DialogResult.OK)
+				print_document.Print();
 		}
 		
 		public void ShowPageSetup()
