@@ -550,8 +550,14 @@ namespace PHPNotepad
 				return;
 			}
 			TabPage page = tab_control.SelectedTab;
-			if (tab_control.TabPages.Count == 1)
+			// Another tab is selected before this one is removed: the one beside it, or a new one
+			// when it is the only tab.
+			if (tab_control.TabCount == 1)
 				AddDocument();
+			else if (tab_control.SelectedIndex > 0)
+				tab_control.SelectedIndex--;
+			else
+				tab_control.SelectedIndex = 1;
 			documents.Remove(doc);
 			tab_control.TabPages.Remove(page);
 			// Disposing the page disposes its editor, which ends the editor's threads.

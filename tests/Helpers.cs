@@ -129,8 +129,10 @@ namespace PHPNotepad.Tests
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
-				foreach (Form f in Application.OpenForms)
+				// the newest dialog first
+				for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
 				{
+					Form f = Application.OpenForms[i];
 					if (!f.Visible || !f.Modal)
 						continue;
 					Button b = (Button)FindAll(f, c => c is Button && c.Text.Replace("&", "") == button);
