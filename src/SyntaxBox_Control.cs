@@ -6282,6 +6282,8 @@ namespace PHPNotepad
 				local_width_adjusted -= line_number_col;
 			}
 			
+			// Lines are drawn in rectangles of height 0, which bounds them only in width. Mono's
+			// printer graphics drop a line whose rectangle is lower than the line is in printer dots.
 			string linestr = null;
 			SolidBrush sb = new SolidBrush(Color.Black);
 			
@@ -6310,7 +6312,7 @@ namespace PHPNotepad
 						print_partial_line_idx += new_chars;
 						
 						fpos = local_top + (finished_lines * fHeight);
-						e.Graphics.DrawString(smaller_buffer, print_font, sb, new RectangleF(local_left, fpos, local_width, fHeight),
+						e.Graphics.DrawString(smaller_buffer, print_font, sb, new RectangleF(local_left, fpos, local_width, 0),
 						                      new_sformat);
 						
 						finished_lines++;
@@ -6319,7 +6321,7 @@ namespace PHPNotepad
 				else {
 					fpos = local_top + (finished_lines * fHeight);
 					e.Graphics.DrawString(print_partial_line_data, print_font, sb, new RectangleF(local_left, fpos, local_width,
-					                                                                              fHeight), new_sformat);
+					                                                                              0), new_sformat);
 					print_partial_line_idx = print_partial_line_data.Length;
 					finished_lines++;
 				}
@@ -6362,14 +6364,14 @@ namespace PHPNotepad
 						new_start += new_chars;
 						
 						fpos = local_top + (finished_lines * fHeight);
-						e.Graphics.DrawString(smaller_buffer, print_font, sb, new RectangleF(local_left, fpos, local_width, fHeight),
+						e.Graphics.DrawString(smaller_buffer, print_font, sb, new RectangleF(local_left, fpos, local_width, 0),
 						                      new_sformat);
 						
 						finished_lines++;
 					}
 				}
 				else {
-					e.Graphics.DrawString(linestr, print_font, sb, new RectangleF(local_left, fpos, local_width, fHeight), new_sformat);
+					e.Graphics.DrawString(linestr, print_font, sb, new RectangleF(local_left, fpos, local_width, 0), new_sformat);
 					finished_lines++;
 				}
 			}
