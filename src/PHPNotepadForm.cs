@@ -649,6 +649,7 @@ namespace PHPNotepad
 			int line;
 			if (int.TryParse(Microsoft.VisualBasic.Interaction.InputBox("Line number:", "Go To Line", "", -1, -1), out line))
 				editor.GoToLine(line - 1);
+			editor.Focus();
 		}
 
 		private void menu_tools_options_Click(object sender, System.EventArgs e)

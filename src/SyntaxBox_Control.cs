@@ -1928,8 +1928,9 @@ namespace PHPNotepad
 					dx = 100;
 				int speed_y = (int)(Math.Pow(2, dy / 60) * neg_y);
 				int speed_x = (int)(Math.Pow(2, dx / 30) * neg_x);
+				// The scrollbars belong to the UI thread, so the scrolling is done there.
 				if (speed_y != 0 || speed_x != 0)
-					Scroll(speed_y, speed_x);
+					Invoke(new MethodInvoker(delegate { Scroll(speed_y, speed_x); }));
 				Thread.Sleep(25);
 			}
 		}
@@ -2057,6 +2058,8 @@ namespace PHPNotepad
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
+			// A click gives the editor the keyboard, also after a dialog had it.
+			Focus();
 			HideMinfoTip();
 			HideAllHints();
 			last_lmb_x = -1;
