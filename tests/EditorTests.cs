@@ -77,10 +77,13 @@ namespace PHPNotepad.Tests
 				Call(editor, "OnKeyUp", new KeyEventArgs(Keys.ShiftKey));
 				Assert.Equal("on", editor.GetSelectedText());
 
-				// a click on the second line number selects that line; the paint places the numbers
+				// a click on the second line number selects that line, and gives the editor the
+				// keyboard; the paint places the numbers
 				editor.Refresh();
+				Find<TabControl>(form).Focus();
 				int line_height = editor.DisplayFont.Height;
 				Call(editor, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 2, line_height + 2, 0));
+				Assert.True(editor.Focused);
 				Call(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 2, line_height + 2, 0));
 				Assert.Equal("three\n", editor.GetSelectedText());
 			}
