@@ -533,6 +533,7 @@ namespace PHPNotepad
 		private void menu_file_saveas_Click(object sender, System.EventArgs e)
 		{
 			SaveAs(CurrentDocument);
+			CurrentDocument.editor.Focus();
 		}
 
 		/// <summary>
@@ -569,16 +570,19 @@ namespace PHPNotepad
 		private void menu_file_pagesetup_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.ShowPageSetup();
+			CurrentDocument.editor.Focus();
 		}
 
 		private void menu_file_printpreview_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.PrintPreview();
+			CurrentDocument.editor.Focus();
 		}
 
 		private void menu_file_print_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.Print();
+			CurrentDocument.editor.Focus();
 		}
 
 		private void menu_file_exit_Click(object sender, System.EventArgs e)
@@ -641,6 +645,7 @@ namespace PHPNotepad
 
 		/// <summary>
 		/// Moves the cursor to the line number the user gives; any other answer does nothing.
+		/// After a dialog, the editor is given the keyboard again, as Mono leaves it elsewhere.
 		/// </summary>
 		private void menu_edit_goto_Click(object sender, System.EventArgs e)
 		{
@@ -662,6 +667,7 @@ namespace PHPNotepad
 				// Colours and fonts picked before Cancel are already in memory; they are dropped.
 				config_manager.LoadFromFile();
 			options.Dispose();
+			CurrentDocument.editor.Focus();
 		}
 	}
 }
