@@ -523,11 +523,13 @@ namespace PHPNotepad
 				return;
 			if (open_dialog.ShowDialog(this) == DialogResult.OK)
 				OpenFile(open_dialog.FileName);
+			CurrentDocument.editor.Focus();
 		}
 
 		private void menu_file_save_Click(object sender, System.EventArgs e)
 		{
 			Save(CurrentDocument);
+			CurrentDocument.editor.Focus();
 		}
 
 		private void menu_file_saveas_Click(object sender, System.EventArgs e)
