@@ -509,12 +509,25 @@ namespace PHPNotepad
 			}
 		}
 
+		/// <summary>
+		/// Gives the current editor the keyboard back after a dialog or a new tab. The editors'
+		/// Shift and Ctrl state is reset, as the key-up went elsewhere, and the editor takes the
+		/// focus, which Mono leaves elsewhere after a dialog.
+		/// </summary>
+		private void ReturnToEditor()
+		{
+			foreach (Document doc in documents)
+				doc.editor.ResetStatus();
+			CurrentDocument.editor.Focus();
+		}
+
 		private void menu_file_new_Click(object sender, System.EventArgs e)
 		{
 			if (tabbed_editing)
 				AddDocument();
 			else if (AskToSave(CurrentDocument))
 				ResetDocument(CurrentDocument);
+			ReturnToEditor();
 		}
 
 		private void menu_file_open_Click(object sender, System.EventArgs e)
@@ -523,19 +536,19 @@ namespace PHPNotepad
 				return;
 			if (open_dialog.ShowDialog(this) == DialogResult.OK)
 				OpenFile(open_dialog.FileName);
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_file_save_Click(object sender, System.EventArgs e)
 		{
 			Save(CurrentDocument);
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_file_saveas_Click(object sender, System.EventArgs e)
 		{
 			SaveAs(CurrentDocument);
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		/// <summary>
@@ -545,7 +558,9 @@ namespace PHPNotepad
 		private void menu_file_close_Click(object sender, System.EventArgs e)
 		{
 			Document doc = CurrentDocument;
-			if (!AskToSave(doc))
+			bool close = AskToSave(doc);
+			ReturnToEditor();
+			if (!close)
 				return;
 			if (!tabbed_editing)
 			{
@@ -572,19 +587,19 @@ namespace PHPNotepad
 		private void menu_file_pagesetup_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.ShowPageSetup();
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_file_printpreview_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.PrintPreview();
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_file_print_Click(object sender, System.EventArgs e)
 		{
 			CurrentDocument.editor.Print();
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_file_exit_Click(object sender, System.EventArgs e)
@@ -647,7 +662,6 @@ namespace PHPNotepad
 
 		/// <summary>
 		/// Moves the cursor to the line number the user gives; any other answer does nothing.
-		/// After a dialog, the editor is given the keyboard again, as Mono leaves it elsewhere.
 		/// </summary>
 		private void menu_edit_goto_Click(object sender, System.EventArgs e)
 		{
@@ -656,7 +670,7 @@ namespace PHPNotepad
 			int line;
 			if (int.TryParse(Microsoft.VisualBasic.Interaction.InputBox("Line number:", "Go To Line", "", -1, -1), out line))
 				editor.GoToLine(line - 1);
-			editor.Focus();
+			ReturnToEditor();
 		}
 
 		private void menu_tools_options_Click(object sender, System.EventArgs e)
@@ -669,7 +683,7 @@ namespace PHPNotepad
 				// Colours and fonts picked before Cancel are already in memory; they are dropped.
 				config_manager.LoadFromFile();
 			options.Dispose();
-			CurrentDocument.editor.Focus();
+			ReturnToEditor();
 		}
 	}
 }

@@ -96,19 +96,24 @@ namespace PHPNotepad.Tests
 		[Fact]
 		public void ClosingAChangedDocumentAsksFirst()
 		{
-			string file = TempFile("x");
-			using (PHPNotepadForm form = Start(Settings(), file))
+			string file = TempFile("x\nz");
+			using (PHPNotepadForm form = Start(Settings("options_file_format", "uni"), file))
 			{
 				SyntaxBox_Control editor = Editor(form);
 				Type(editor, "y");
+				editor.Select(4, 0);
+				// Ctrl+W: the Ctrl key-up goes to the dialog
+				Call(editor, "OnKeyDown", new KeyEventArgs(Keys.ControlKey));
 				Answer("Cancel");
 				Menu(form, "File", "Close");
 				Assert.Same(editor, Editor(form));
-				Assert.Equal("yx", editor.GetText());
+				Assert.Equal("yx\nz", editor.GetText());
+				Key(editor, Keys.Home);
+				Assert.Equal(1, editor.GetCursorLine());
 				Answer("Yes");
 				Menu(form, "File", "Close");
 				Assert.NotSame(editor, Editor(form));
-				Assert.Equal("yx", File.ReadAllText(file));
+				Assert.Equal("yx\nz", File.ReadAllText(file));
 			}
 		}
 
