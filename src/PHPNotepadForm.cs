@@ -532,9 +532,7 @@ namespace PHPNotepad
 
 		private void menu_file_open_Click(object sender, System.EventArgs e)
 		{
-			if (!tabbed_editing && !AskToSave(CurrentDocument))
-				return;
-			if (open_dialog.ShowDialog(this) == DialogResult.OK)
+			if ((tabbed_editing || AskToSave(CurrentDocument)) && open_dialog.ShowDialog(this) == DialogResult.OK)
 				OpenFile(open_dialog.FileName);
 			ReturnToEditor();
 		}
