@@ -63,10 +63,7 @@ namespace PHPNotepad.Tests
 
 		public static T Find<T>(Control parent) where T : Control
 		{
-			foreach (Control c in parent.Controls)
-				if (c is T)
-					return (T)c;
-			return null;
+			return (T)FindAll(parent, c => c is T);
 		}
 
 		/// <summary>
