@@ -4105,7 +4105,7 @@ namespace PHPNotepad
 		/// </summary>
 		public void Paste() {
 			ResetStatus();
-			if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Text))
+			if (Clipboard.GetDataObject() != null && Clipboard.GetDataObject().GetDataPresent(DataFormats.Text))
 			{
 				TypeText(Clipboard.GetDataObject().GetData(DataFormats.Text).ToString());
 			}
