@@ -6212,13 +6212,17 @@ namespace PHPNotepad
 			ppd.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			ppd.UseAntiAlias = false;
 			ppd.BringToFront();
+			System.Drawing.Printing.PrintController controller = print_document.PrintController;
 			ppd.ShowDialog();
+			print_document.PrintController = controller;
 		}
 
 		public void Print()
 		{
+			System.Drawing.Printing.PrintController controller = print_document.PrintController;
 			if (print_dialog.ShowDialog() == DialogResult.OK)
 				print_document.Print();
+			print_document.PrintController = controller;
 		}
 		
 		public void ShowPageSetup()

@@ -33,6 +33,10 @@ namespace PHPNotepad.Tests
 			using (PHPNotepadForm form = Start(Settings()))
 			{
 				SyntaxBox_Control editor = Editor(form);
+				// nothing on the clipboard: Paste pastes nothing
+				Clipboard.Clear();
+				Menu(form, "Edit", "Paste");
+				Assert.Equal("", editor.GetText());
 				Type(editor, "abc def");
 				Menu(form, "Edit", "Undo");
 				Assert.Equal("abc", editor.GetText());
@@ -129,8 +133,20 @@ namespace PHPNotepad.Tests
 			DateTime start = DateTime.Now.AddSeconds(-1);
 			using (PHPNotepadForm form = Start(Settings(), file))
 			{
+				// a preview before and after printing leaves the printer to Print
+				Answer("Close");
+				Menu(form, "File", "Print Preview...");
 				Answer("OK");
 				Menu(form, "File", "Print...");
+				int pages = 0;
+				Answer("Close", null, preview =>
+				{
+					PrintPreviewControl control = Find<PrintPreviewControl>(preview);
+					control.Refresh();
+					pages = ((PreviewPageInfo[])Field(control, "page_infos")).Length;
+				});
+				Menu(form, "File", "Print Preview...");
+				Assert.Equal(1, pages);
 			}
 			string text = "";
 			for (int i = 0; i < 60 && !text.Contains("printed by the test"); i++)
