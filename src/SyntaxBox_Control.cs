@@ -3269,7 +3269,7 @@ namespace PHPNotepad
 						string un_ptc = "";
 						int prevstart;
 						int prevlen;
-						if (depth > 0)
+						if (depth >= 0)
 						{
 							if (pretabcount > 0)
 								un_ptc = new string('\t', pretabcount);
@@ -4563,7 +4563,8 @@ namespace PHPNotepad
 				if (slashindex < 0)
 					break;
 				int finindex = code.IndexOf("*/", slashindex + 2);
-				code = code.Substring(0, slashindex) + code.Substring(finindex + 2);
+				// A comment that is never closed runs to the end of the code.
+				code = code.Substring(0, slashindex) + (finindex < 0 ? "" : code.Substring(finindex + 2));
 			}
 
 			return code;

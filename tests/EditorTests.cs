@@ -45,6 +45,12 @@ namespace PHPNotepad.Tests
 				Type(editor, " {");
 				Assert.Equal("f(\"\") {\n\t\n}", editor.GetText());
 				Assert.Equal(9, editor.SelectionStart);
+
+				// a brace at the end of a line keeps the line that follows
+				editor.SetText("a\nb");
+				editor.Select(1, 0);
+				Type(editor, "{");
+				Assert.Equal("a{\n\t\n}\nb", editor.GetText());
 			}
 		}
 
@@ -130,7 +136,7 @@ namespace PHPNotepad.Tests
 		public void CompletionListsMembersAndShowsCallTips()
 		{
 			string dir = Path.GetDirectoryName(TempFile(""));
-			File.WriteAllText(Path.Combine(dir, "lib_for_test.php"), "<?php\nclass Lib {\n\tfunction run($a, $b = 2) {\n\t}\n}\n");
+			File.WriteAllText(Path.Combine(dir, "lib_for_test.php"), "<?php\nclass Lib {\n\tfunction run($a, $b = 2) {\n\t}\n}\n$m = new Lib();\n/* never closed");
 			string file = TempFile("<?php\ninclude \"lib_for_test.php\";\nclass Greeter {\n\tvar $name;\n\tpublic function hello($who) {\n\t}\n}\n$g = new Greeter();\n$l = new Lib();\n");
 			using (PHPNotepadForm form = Start(Settings(), file))
 			{
@@ -153,6 +159,10 @@ namespace PHPNotepad.Tests
 
 				// a class from an included file
 				Type(editor, ");\n$l->");
+				Assert.Equal(new object[] { "fun run" }, new ArrayList(list.Items).ToArray());
+				// a variable made in an included file
+				Key(editor, Keys.Escape);
+				Type(editor, "run();\n$m->");
 				Assert.Equal(new object[] { "fun run" }, new ArrayList(list.Items).ToArray());
 			}
 		}
