@@ -295,10 +295,18 @@ namespace PHPNotepad
 						continue;
 					}
 				}
-				int cur_line = GetCursorLine();
-				if (LineIsVisible(cur_line))
+				// The text, the cursor and the scrollbars change on the UI thread, so they are read
+				// there. An editor without a window (a tab not shown yet) has nothing to repaint, and
+				// a call still queued when the editor is closed finds it disposed.
+				bool visible = false;
+				if (IsHandleCreated)
+					Invoke(new MethodInvoker(delegate
 				{
-					if (display_cursor_blink == true)
+					if (IsDisposed)
+						return;
+					int cur_line = GetCursorLine();
+					visible = LineIsVisible(cur_line);
+					if (visible && display_cursor_blink == true)
 					{
 						string text = GetLine(cur_line);
 						string section = text.Substring(0, GetCursorCharacter());
@@ -311,8 +319,9 @@ namespace PHPNotepad
 													 text_font.Height)
 									   );
 					}
+				}));
+				if (visible)
 					Thread.Sleep(500);	// 500 milliseconds, wait and blink
-				}
 				else
 					Thread.Sleep(1000);		// check if the line is visible every second
 			}
@@ -460,7 +469,7 @@ namespace PHPNotepad
 										}
 										
 										if (string_start < 0) string_start = 0;
-										if (string_end > line.Length - 1) string_end = line.Length - 1;
+										if (string_end > line.Length) string_end = line.Length;
 										
 										if (string_end > string_start)
 										{
@@ -519,11 +528,17 @@ namespace PHPNotepad
 															for (int index = 0; index < included_files.Count; index++)
 															{
 																string include_file = (string)included_files[index];
-																FileStream incSR = File.Open(include_file, FileMode.Open,
-																							 FileAccess.Read, FileShare.Read);
-																byte[] buf = new byte[incSR.Length];
-																incSR.Read(buf, 0, (int)incSR.Length);
-																incSR.Close();
+																byte[] buf;
+																// A file that was deleted or locked since it was parsed is skipped.
+																try {
+																	using (FileStream incSR = File.Open(include_file, FileMode.Open,
+																	                                    FileAccess.Read, FileShare.Read)) {
+																		buf = new byte[incSR.Length];
+																		incSR.Read(buf, 0, (int)incSR.Length);
+																	}
+																} catch (IOException) {
+																	continue;
+																}
 																string contents = System.Text.Encoding.UTF8.GetString(buf);
 																// normalize the newlines
 																contents = contents.Replace("\r\n", "\n");
@@ -599,11 +614,17 @@ namespace PHPNotepad
 														for (int index = 0; index < included_files.Count; index++)
 														{
 															string include_file = (string)included_files[index];
-															FileStream incSR = File.Open(include_file, FileMode.Open,
-																						 FileAccess.Read, FileShare.Read);
-															byte[] buf = new byte[incSR.Length];
-															incSR.Read(buf, 0, (int)incSR.Length);
-															incSR.Close();
+															byte[] buf;
+															// A file that was deleted or locked since it was parsed is skipped.
+															try {
+																using (FileStream incSR = File.Open(include_file, FileMode.Open,
+																                                    FileAccess.Read, FileShare.Read)) {
+																	buf = new byte[incSR.Length];
+																	incSR.Read(buf, 0, (int)incSR.Length);
+																}
+															} catch (IOException) {
+																continue;
+															}
 															string contents = System.Text.Encoding.UTF8.GetString(buf);
 															// normalize the newlines
 															contents = contents.Replace("\r\n", "\n");
@@ -643,7 +664,7 @@ namespace PHPNotepad
 												if (completion_classes.ContainsKey("global"))
 												{	// every PHP function is in this hashtable... :D
 													Hashtable ht_class = (Hashtable)completion_classes["global"];
-													if (ht_class.Contains(str) && hint_text.StartsWith("var ") == false)
+													if (ht_class.Contains(str) && ((string)ht_class[str]).StartsWith("var ") == false)
 													{	// it's sure a valid function...
 														show_minfo_tip = true;
 														minfo_tip = (string)ht_class[str];
@@ -654,7 +675,7 @@ namespace PHPNotepad
 												if (completion_classes.ContainsKey("main"))
 												{
 													Hashtable ht_class = (Hashtable)completion_classes["main"];
-													if (ht_class.Contains(str) && hint_text.StartsWith("var ") == false)
+													if (ht_class.Contains(str) && ((string)ht_class[str]).StartsWith("var ") == false)
 													{
 														show_minfo_tip = true;
 														minfo_tip = (string)ht_class[str];
@@ -1520,8 +1541,8 @@ namespace PHPNotepad
 				line_number_col_width = 0;
 			g.Clear(highlight_background);
 			if (draw_page_width && page_width > hScrollbar.Value)
-				g.DrawLine(page_width_pen, (float)page_width * fWidth - hScrollbar.Value * fWidth, 0,
-						   (float)page_width * fWidth - hScrollbar.Value * fWidth, Height);
+				g.DrawLine(page_width_pen, line_number_col_width + (float)page_width * fWidth - hScrollbar.Value * fWidth, 0,
+						   line_number_col_width + (float)page_width * fWidth - hScrollbar.Value * fWidth, Height);
 			
 			// put valid code in the selection
 			int dif;
@@ -1626,8 +1647,8 @@ namespace PHPNotepad
 					int dsl = cur_line - vScrollbar.Value;
 					g.FillRectangle(cur_line_brush, line_number_col_width, dsl * fHeight, Width, fHeight);
 					if (draw_page_width && page_width > hScrollbar.Value)
-						g.DrawLine(page_width_pen, (float)page_width * fWidth - hScrollbar.Value * fWidth, dsl * fHeight,
-								   (float)page_width * fWidth - hScrollbar.Value * fWidth, dsl * fHeight + fHeight);
+						g.DrawLine(page_width_pen, line_number_col_width + (float)page_width * fWidth - hScrollbar.Value * fWidth, dsl * fHeight,
+								   line_number_col_width + (float)page_width * fWidth - hScrollbar.Value * fWidth, dsl * fHeight + fHeight);
 				}
 				if (line_num >= fstartline && line_num <= fendline && SelectionLength != 0)
 				{
@@ -2657,6 +2678,7 @@ namespace PHPNotepad
 				}
 			}
 			
+			g.Dispose();
 			int ari = GetLineStartIndex(li) + column;
 			return ari;
 		}
@@ -2695,7 +2717,10 @@ namespace PHPNotepad
 			// Returns -1 when the point is right of the line's end. Hover and double-click rely on
 			// this to ignore empty space.
 			if (x > sz.Width)
+			{
+				g.Dispose();
 				return -1;
+			}
 			
 			int column = 0;
 			for (int i = line.Length; i >= 0; i--)
@@ -2707,6 +2732,7 @@ namespace PHPNotepad
 					break;
 				}
 			}
+			g.Dispose();
 
 			return column;
 		}
@@ -3449,11 +3475,17 @@ namespace PHPNotepad
 									for (int i = 0; i < included_files.Count; i++)
 									{
 										string include_file = (string)included_files[i];
-										FileStream incSR = File.Open(include_file, FileMode.Open,
-										                             FileAccess.Read, FileShare.Read);
-										byte[] buf = new byte[incSR.Length];
-										incSR.Read(buf, 0, (int)incSR.Length);
-										incSR.Close();
+										byte[] buf;
+										// A file that was deleted or locked since it was parsed is skipped.
+										try {
+											using (FileStream incSR = File.Open(include_file, FileMode.Open,
+											                                    FileAccess.Read, FileShare.Read)) {
+												buf = new byte[incSR.Length];
+												incSR.Read(buf, 0, (int)incSR.Length);
+											}
+										} catch (IOException) {
+											continue;
+										}
 										string contents = System.Text.Encoding.UTF8.GetString(buf);
 										// normalize the newlines
 										contents = contents.Replace("\r\n", "\n");
@@ -4306,7 +4338,8 @@ namespace PHPNotepad
 		
 		private float GetFontWidth(string str)
 		{
-			return GetFontWidth(this.CreateGraphics(), str);
+			using (Graphics g = this.CreateGraphics())
+				return GetFontWidth(g, str);
 		}
 		
 		private float GetFontWidth(Graphics g, string str) {
@@ -4361,6 +4394,7 @@ namespace PHPNotepad
 		    	if (w > hi)
 		    	    hi = w;
 		    }
+		    g.Dispose();
 		    
 		    return hi;
 		}
@@ -6386,8 +6420,9 @@ namespace PHPNotepad
 			if (print_line_numbers)
 			{
 				line_number_col -= fWidth / 2;		// normalize this since there is no spillover
-				e.Graphics.DrawLine(new Pen(sb, 1), e.MarginBounds.Left + line_number_col, e.MarginBounds.Top,
-				                    e.MarginBounds.Left + line_number_col, e.MarginBounds.Top + (finished_lines * fHeight));
+				using (Pen pen = new Pen(sb, 1))
+					e.Graphics.DrawLine(pen, e.MarginBounds.Left + line_number_col, e.MarginBounds.Top,
+					                    e.MarginBounds.Left + line_number_col, e.MarginBounds.Top + (finished_lines * fHeight));
 			}
 			
 			print_last_completed_line = i;
@@ -6400,6 +6435,7 @@ namespace PHPNotepad
 			else
 				e.HasMorePages = false;
 			sb.Dispose();
+			new_sformat.Dispose();
 		}
 
 		private void print_document_BeginPrint(object sender, System.Drawing.Printing.PrintEventArgs e)
@@ -6501,6 +6537,7 @@ namespace PHPNotepad
 				UpdateScrollbars();
 				GenerateStringFormat();
 				FinalizeHText();
+				HighlightCode();
 				Invalidate();
 			}
 		}
