@@ -179,9 +179,11 @@ namespace PHPNotepad
 			// 9.75 shows as "Lucida Console, 10 ".
 			Font f = new Font((string)config_manager.GetValue("options_print_font_name"), (float)config_manager.GetValue("options_print_font_size"));
 			print_font_button.Text = f.Name + ", " + (int)Math.Round(f.Size) + " ";
+			f.Dispose();
 
 			Font fontt = new Font((string)config_manager.GetValue("options_font_name"), (float)config_manager.GetValue("options_font_size"));
 			font_button.Text = fontt.Name + ", " + (int)Math.Round(fontt.Size) + " ";
+			fontt.Dispose();
 
 			// Fade Effect
 			fadefind_checkbox.Checked = (bool)config_manager.GetValue("options_find_inactive_fade");
@@ -198,7 +200,7 @@ namespace PHPNotepad
 			// The stored amount is a fraction and the trackbar is 10 to 100, so 0.5 becomes 50. A
 			// stored value below 0.1 or above 1.0 would be out of the trackbar's range, and
 			// TrackBar.Value throws on that.
-			fadeamount_trackbar.Value = (int)((float)config_manager.GetValue("options_find_inactive_fade_amount") * 100);
+			fadeamount_trackbar.Value = (int)Math.Round((float)config_manager.GetValue("options_find_inactive_fade_amount") * 100);
 		}
 
 		private void OptionsForm_Load(object sender, System.EventArgs e)
@@ -1340,6 +1342,7 @@ namespace PHPNotepad
 				config_manager.SetValue(color_name, dlg.Color);
 				selected_panel.BackColor = dlg.Color;
 			}
+			dlg.Dispose();
 		}
 
 		private void shpanel_text_Click(object sender, System.EventArgs e)
@@ -1508,6 +1511,8 @@ namespace PHPNotepad
 				config_manager.SetValue("options_font_italic", dlg.Font.Italic);
 				font_button.Text = dlg.Font.Name + ", " + (int)Math.Round(dlg.Font.Size) + " ";
 			}
+			dlg.Dispose();
+			font.Dispose();
 		}
 
 		private void fadefind_checkbox_CheckedChanged(object sender, System.EventArgs e)
@@ -1636,6 +1641,8 @@ namespace PHPNotepad
 				// This is the same label format as the display font button.
 				print_font_button.Text = dlg.Font.Name + ", " + (int)Math.Round(dlg.Font.Size);
 			}
+			dlg.Dispose();
+			font.Dispose();
 		}
 
 		/// <summary>
@@ -1708,9 +1715,9 @@ namespace PHPNotepad
 			register1_5.SetValue("", "open");
 
 
-			// Set the icon value
-			Microsoft.Win32.RegistryKey register3 = classs_root.OpenSubKey(description_name, true);		
-			register3.SetValue("DefaultIcon", "\"" + Application.StartupPath + "\\PHPNotepad.exe\"");
+			// Set the icon, the default value of the DefaultIcon subkey
+			Microsoft.Win32.RegistryKey register3 = classs_root.OpenSubKey(description_name, true).CreateSubKey("DefaultIcon");
+			register3.SetValue("", "\"" + Application.StartupPath + "\\PHPNotepad.exe\"");
 
 			MessageBox.Show("Successfully associated *" + extension + " with PHPNotepad!", "File Associated", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
