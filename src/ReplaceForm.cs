@@ -308,11 +308,13 @@ namespace PHPNotepad
 			// New search text invalidates any earlier match, so Replace must find again before it
 			// overwrites anything.
 			something_selected = false;
+			replacewith_textbox_TextChanged(null, null);
 		}
 
+		// Replacing with nothing deletes the matches, so only the search text is needed.
 		private void replacewith_textbox_TextChanged(object sender, System.EventArgs e)
 		{
-			if (ReplaceWith.Length > 0)
+			if (SearchFor.Length > 0)
 			{
 				replace_button.Enabled = true;
 				replaceall_button.Enabled = true;
