@@ -1648,8 +1648,8 @@ namespace PHPNotepad
 		/// <summary>
 		/// This follows the extension key's default value to a class name, then reads that class's
 		/// shell\open\command. The type counts as associated only if that command exactly matches
-		/// this executable's quoted path followed by "%1". A missing key along the chain throws and
-		/// is caught, so the result is false.
+		/// this executable's quoted path followed by "%1". A missing key along the chain gives null,
+		/// so the result is false. Each key opened here is closed again.
 		/// </summary>
 		private bool is_file_type_associated(string extension)
 		{
@@ -1660,14 +1660,14 @@ namespace PHPNotepad
 				if (associated_register != null)
 				{
 					string keyValue = (string)associated_register.GetValue("");
+					associated_register.Close();
 					if (keyValue != null && keyValue.Length > 0)
 					{
-						// Any of these OpenSubKey calls can return null. The resulting exception
-						// is swallowed by the catch below.
-						Microsoft.Win32.RegistryKey openMethod = classs_root.OpenSubKey(keyValue).OpenSubKey("shell").OpenSubKey("open").OpenSubKey("command");
+						Microsoft.Win32.RegistryKey openMethod = classs_root.OpenSubKey(keyValue + "\\shell\\open\\command");
 						if (openMethod != null)
 						{
 							string path = (string)openMethod.GetValue("");
+							openMethod.Close();
 							if (path == "\"" + Application.StartupPath + "\\PHPNotepad.exe\" \"%1\"")
 								return true;
 						}
@@ -1699,25 +1699,30 @@ namespace PHPNotepad
 			// Create extension key
 			Microsoft.Win32.RegistryKey register1_1 = classs_root.CreateSubKey(extension);
 			register1_1.SetValue("", description_name);
+			register1_1.Close();
 
 			// Create description key with its open command
 			Microsoft.Win32.RegistryKey register1_2 = classs_root.CreateSubKey(description_name);
 			register1_2.SetValue("", description);
-			// The parent must be reopened writable before CreateSubKey. Keys from plain OpenSubKey
-			// are read-only.
-			Microsoft.Win32.RegistryKey register1_3 = classs_root.OpenSubKey(description_name, true).CreateSubKey("shell").CreateSubKey("open");
+			register1_2.Close();
+			// A subkey path opens or creates the keys along it with a single handle.
+			Microsoft.Win32.RegistryKey register1_3 = classs_root.CreateSubKey(description_name + "\\shell\\open");
 			register1_3.SetValue("", "&Open");
-			Microsoft.Win32.RegistryKey register1_4 = classs_root.OpenSubKey(description_name).OpenSubKey("shell").OpenSubKey("open", true).CreateSubKey("command");
+			register1_3.Close();
+			Microsoft.Win32.RegistryKey register1_4 = classs_root.CreateSubKey(description_name + "\\shell\\open\\command");
 			register1_4.SetValue("", "\"" + Application.StartupPath + "\\PHPNotepad.exe\" \"%1\"");
-			Microsoft.Win32.RegistryKey register1_5 = classs_root.OpenSubKey(description_name).OpenSubKey("shell", true);
+			register1_4.Close();
+			Microsoft.Win32.RegistryKey register1_5 = classs_root.OpenSubKey(description_name + "\\shell", true);
 			// This makes "open" the default verb, so double-clicking a file runs the command
 			// above.
 			register1_5.SetValue("", "open");
+			register1_5.Close();
 
 
 			// Set the icon, the default value of the DefaultIcon subkey
-			Microsoft.Win32.RegistryKey register3 = classs_root.OpenSubKey(description_name, true).CreateSubKey("DefaultIcon");
+			Microsoft.Win32.RegistryKey register3 = classs_root.CreateSubKey(description_name + "\\DefaultIcon");
 			register3.SetValue("", "\"" + Application.StartupPath + "\\PHPNotepad.exe\"");
+			register3.Close();
 
 			MessageBox.Show("Successfully associated *" + extension + " with PHPNotepad!", "File Associated", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
